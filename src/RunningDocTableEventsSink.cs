@@ -1,6 +1,7 @@
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;
 using System;
+using System.Runtime.InteropServices;
 using System.Windows;
 
 namespace TabsStudioTrackEd
@@ -41,6 +42,12 @@ namespace TabsStudioTrackEd
                         // uses as the file path.
                         if (rdt.GetDocumentInfo(docCookie, out uiVolatileFlags, out uiReadLocks, out uiEditLocks, out pbstrMkDocument, out ppHier, out pitemid, out punkDocData) == VSConstants.S_OK)
                         {
+                            // The document data is not used, so the reference it comes with is
+                            // released.
+                            if (punkDocData != IntPtr.Zero)
+                            {
+                                Marshal.Release(punkDocData);
+                            }
                             // The handler is called only when GetDocumentInfo returns S_OK; with
                             // no subscriber nothing is raised.
                             if (DocDataChanged != null)
