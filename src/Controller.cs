@@ -53,12 +53,16 @@ namespace TabsStudioTrackEd
         {
             // A tab that has just reached two extensions switches from the name marker to
             // per-extension markers, so the name is reset and each extension gets its own cached
-            // status.
+            // status; a later extension gets its own cached status alone.
             if (e.Tab.TabExtensions.Count == 2)
             {
                 UpdateTabNameMarker(e.Tab, DocStatus.Fresh);
                 UpdateTabExtensionMarker(e.Tab.TabExtensions[0]);
                 UpdateTabExtensionMarker(e.Tab.TabExtensions[1]);
+            }
+            else if (e.Tab.TabExtensions.Count > 2)
+            {
+                UpdateTabExtensionMarker(e.TabExtension);
             }
         }
 
