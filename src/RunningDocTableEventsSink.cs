@@ -28,9 +28,9 @@ namespace TabsStudioTrackEd
                 __VSRDTATTRIB attribute = (__VSRDTATTRIB)grfAttribs;
                 switch (attribute)
                 {
-                    case (__VSRDTATTRIB.RDTA_DocDataIsDirty):
-                    case (__VSRDTATTRIB.RDTA_DocDataIsNotDirty):
-                    case (__VSRDTATTRIB.RDTA_DocDataReloaded):
+                    case __VSRDTATTRIB.RDTA_DocDataIsDirty:
+                    case __VSRDTATTRIB.RDTA_DocDataIsNotDirty:
+                    case __VSRDTATTRIB.RDTA_DocDataReloaded:
                         uint uiVolatileFlags;
                         uint uiReadLocks;
                         uint uiEditLocks;
